@@ -1,0 +1,9 @@
+using System;
+
+namespace Spreadsheets
+{
+  internal class AssemblyInfoAttribute : Attribute
+{
+    public AssemblyInfoAttribute(string str) : base() { }
+}
+}
