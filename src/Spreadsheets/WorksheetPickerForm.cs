@@ -24,7 +24,7 @@ namespace Spreadsheets
 public WorksheetPickerForm(GemBox.Spreadsheet.ExcelWorksheetCollection worksheets) : base()
 {
     this.InitializeComponent();
-    this.TitlePanel.Text = _Divers.Iif_langue(Globals.Langue, "Liste des Worksheets :", "Cartas disponíveis:", "List of Worksheets:");
+    this.TitlePanel.Text = _Divers.Iif_langue(Globals.Langue, "Liste des Worksheets :", "List of Worksheets:", "Cartas disponíveis:");
     this.questionPictureBox.Image = _Divers.GetSystemImageQuestion();
     _Divers.ChangeForeColor(this.TitlePanel);
     // EndUpdate must follow, or the list stays frozen and is not redrawn.
