@@ -89,7 +89,8 @@ namespace GemBox.Spreadsheet
             foreach (ExcelWorksheet ew in Worksheets)
             {
                 ISheet sheet = workbook.CreateSheet(ew.Name);
-                for (int r = 0; r < ew.Rows.Count; r++)
+                int rowCount = ew.Rows.Count;
+                for (int r = 0; r < rowCount; r++)
                 {
                     List<ExcelCell> cells = ew.Rows[r].Cells;
                     for (int c = 0; c < cells.Count; c++)
