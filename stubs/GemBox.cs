@@ -154,6 +154,11 @@ namespace GemBox.Spreadsheet
         internal int Index { get; }
         /// <summary>The row's cells from column 0 on; an empty one has Value null.</summary>
         public List<ExcelCell> Cells { get; } = new List<ExcelCell>();
+
+        internal bool HasValue
+        {
+            get { return Cells.Exists(cell => cell.Value != null); }
+        }
     }
 
     public class ExcelColumn
@@ -185,7 +190,7 @@ namespace GemBox.Spreadsheet
         /// <summary>The index of the last row holding a value, plus one.</summary>
         public int Count
         {
-            get { return rows.FindLastIndex(row => row.Cells.Exists(cell => cell.Value != null)) + 1; }
+            get { return rows.FindLastIndex(row => row.HasValue) + 1; }
         }
     }
 
@@ -283,7 +288,7 @@ namespace GemBox.Spreadsheet
         {
             for (int r = startRow.Index; r < startRow.Index + numberOfRows; r++)
             {
-                if (!Rows[r].Cells.Exists(cell => cell.Value != null))
+                if (!Rows[r].HasValue)
                 {
                     break;
                 }
