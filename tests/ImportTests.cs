@@ -99,8 +99,9 @@ public class ImportTests : IDisposable
             names = form.WorksheetList.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
             selected = form.WorksheetList.SelectedIndices[0];
             texts = new[] { form.TitlePanel.Text, form.CancelButton.Text };
-            form.WorksheetList.Items[1].Selected = true;
+            form.WorksheetList.Items[0].Selected = false;
             form.AcceptButton.PerformClick();
+            Answer(again => { again.WorksheetList.Items[1].Selected = true; again.AcceptButton.PerformClick(); });
         });
 
         Assert.Equal(2m, SpreadsheetHelper.ImportExcelFile(path, false, -1).DataTable.Rows[0][0]);

@@ -113,7 +113,7 @@ private void WorksheetList_DoubleClick(object sender, System.EventArgs e)
       // OkButton
       this.OkButton.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
       this.OkButton.ColorTable = DevComponents.DotNetBar.eButtonColor.BlueWithBackground;
-      this.OkButton.DialogResult = System.Windows.Forms.DialogResult.OK;
+      this.OkButton.DialogResult = System.Windows.Forms.DialogResult.None;
       this.OkButton.Location = new System.Drawing.Point(70, 244);
       this.OkButton.Name = "OkButton";
       this.OkButton.Size = new System.Drawing.Size(77, 24);
