@@ -64,7 +64,7 @@ namespace Spreadsheets
 
             // Sheet names are capped at 31 characters. A table with no name becomes "Export ".
             ExcelWorksheet ew = ef.Worksheets.Add(Api.Iif(dt2.TableName == "", "Export ", dt.TableName.Length <= 31 ? dt.TableName : dt.TableName.Substring(0, 31)));
-            int x = ew.InsertDataTable(dt2, "A1", true);
+            ew.InsertDataTable(dt2, "A1", true);
             _Heads(ew, dt2);
             return ef;
 
@@ -99,7 +99,7 @@ namespace Spreadsheets
                 // n1 counts every table, named or not. An unnamed second table is therefore
                 // "Export 2" even when the first had a name.
                 ExcelWorksheet ew = import.Worksheets.Add(Api.Iif(dt2.TableName == "", "Export " + n1.ToString(), dt.TableName.Length <= 31 ? dt.TableName : dt.TableName.Substring(0, 31)));
-                int x = ew.InsertDataTable(dt2, "A1", true);
+                ew.InsertDataTable(dt2, "A1", true);
                 _Heads(ew, dt2);
                 n1 += 1;
             }
@@ -201,7 +201,6 @@ namespace Spreadsheets
                 return new ImporterResults(_Divers.Iif_langue(Globals.Langue, "Le document ne possède pas 2 lignes", "This document has not 2 rows", "El documento no tiene 2 filas"), null);
             }
             DataTable dt = new DataTable();
-            int n1 = 0;
             // Headers are read left to right and stop at the first empty or non-text cell. Names
             // are trimmed and upper-cased, so "Nom" and "NOM " collide as duplicates.
             foreach (ExcelCell ec in ew.Rows[0].Cells)
@@ -220,7 +219,6 @@ namespace Spreadsheets
                         else
                         {
                             dt.Columns.Add(ec.Value.ToString().TrimEnd().ToUpper(), typeof(String));
-                            n1 += 1;
                         }
 
                     }

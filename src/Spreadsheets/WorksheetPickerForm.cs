@@ -34,13 +34,9 @@ public WorksheetPickerForm(GemBox.Spreadsheet.ExcelWorksheetCollection worksheet
     this.WorksheetList.FullRowSelect = true;
     this.WorksheetList.GridLines = true;
     this.WorksheetList.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
-    System.Windows.Forms.ColumnHeader column = this.WorksheetList.Columns.Add("Worksheets", (this.WorksheetList.Width - 18), System.Windows.Forms.HorizontalAlignment.Left);
-    using (System.Collections.Generic.IEnumerator<GemBox.Spreadsheet.ExcelWorksheet> enumerator = worksheets.GetEnumerator())
-      while (enumerator.MoveNext())
-      {
-        GemBox.Spreadsheet.ExcelWorksheet worksheet = enumerator.Current;
-        this.WorksheetList.Items.Add(worksheet.Name);
-      }
+    this.WorksheetList.Columns.Add("Worksheets", (this.WorksheetList.Width - 18), System.Windows.Forms.HorizontalAlignment.Left);
+    foreach (GemBox.Spreadsheet.ExcelWorksheet worksheet in worksheets)
+      this.WorksheetList.Items.Add(worksheet.Name);
     this.WorksheetList.EndUpdate();
 }
 private void WorksheetPickerForm_Load(object sender, System.EventArgs e)
@@ -55,7 +51,7 @@ private void WorksheetPickerForm_Activated(object sender, System.EventArgs e)
 {
     // Runs on every activation, so the list holds keyboard focus each time the dialog comes
     // forward.
-    bool focused = this.WorksheetList.Focus();
+    this.WorksheetList.Focus();
 }
 private void OkButton_Click(object sender, System.EventArgs e)
 {
