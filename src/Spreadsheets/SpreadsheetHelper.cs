@@ -74,9 +74,9 @@ namespace Spreadsheets
         {
 
             SpreadsheetInfo.SetLicense(license);
-            var import = new ExcelFile();
+            var ef = new ExcelFile();
 
-            int n1 = 1;
+            int tableNumber = 1;
 
             foreach (DataTable dt in ds.Tables)
             {
@@ -96,26 +96,26 @@ namespace Spreadsheets
                 DataTable dt2 = Api.DataTableRemoveBytes(dt);
                 dt2 = Api.DataTableChangeColumnType(dt2, typeof(Guid), typeof(string));
 
-                // n1 counts every table, named or not. An unnamed second table is therefore
-                // "Export 2" even when the first had a name.
-                ExcelWorksheet ew = import.Worksheets.Add(Api.Iif(dt2.TableName == "", "Export " + n1.ToString(), dt.TableName.Length <= 31 ? dt.TableName : dt.TableName.Substring(0, 31)));
+                // tableNumber counts every table, named or not. An unnamed second table is
+                // therefore "Export 2" even when the first had a name.
+                ExcelWorksheet ew = ef.Worksheets.Add(Api.Iif(dt2.TableName == "", "Export " + tableNumber.ToString(), dt.TableName.Length <= 31 ? dt.TableName : dt.TableName.Substring(0, 31)));
                 ew.InsertDataTable(dt2, "A1", true);
                 _Heads(ew, dt2);
-                n1 += 1;
+                tableNumber += 1;
             }
 
-            return import;
+            return ef;
 
         }
 
         /// <summary>
         /// Replaces a header cell with the column caption when the caption is non-blank and differs
-        /// from the name. n1 advances for every column, so it stays aligned with the columns
-        /// written by InsertDataTable. A failed write keeps the column name.
+        /// from the name. columnIndex advances for every column, so it stays aligned with the
+        /// columns written by InsertDataTable. A failed write keeps the column name.
         /// </summary>
         static void _Heads(ExcelWorksheet ew, DataTable dt)
         {
-            int n1 = 0;
+            int columnIndex = 0;
             foreach (DataColumn dc in dt.Columns)
             {
                 if (dc.Caption != null)
@@ -126,7 +126,7 @@ namespace Spreadsheets
                         {
                             try
                             {
-                                ew.Cells[0, n1].Value = dc.Caption;
+                                ew.Cells[0, columnIndex].Value = dc.Caption;
                             }
                             catch
                             {
@@ -135,15 +135,15 @@ namespace Spreadsheets
                     }
                 }
 
-                n1 += 1;
+                columnIndex += 1;
             }
         }
 
         /// <summary>
-        /// SaveToXls true loads the older format. wsNumber -1 means no sheet was chosen. Returns
+        /// isXls true loads the older format. wsNumber -1 means no sheet was chosen. Returns
         /// null when the picker is cancelled or the first header cell is not usable text.
         /// </summary>
-        internal static ImporterResults ImportExcelFile(string fileName, bool SaveToXls, int wsNumber)
+        internal static ImporterResults ImportExcelFile(string fileName, bool isXls, int wsNumber)
         {
 
             if (!System.IO.File.Exists(fileName))
@@ -153,7 +153,7 @@ namespace Spreadsheets
 
             SpreadsheetInfo.SetLicense(license);
             ExcelFile ef = new ExcelFile();
-            if (SaveToXls)
+            if (isXls)
             {
                 ef.LoadXls(fileName);
             }
@@ -251,7 +251,7 @@ namespace Spreadsheets
                 if (ColumnTypes.ContainsKey(dc.ColumnName))
                 {
                     int colonne = Api.DataTableColumnIndex(dt, dc.ColumnName);
-                    bool bbb = false;
+                    bool otherType = false;
                     // Starts at row 2 because row 1 already set the type. Empty cells are ignored.
                     // Any cell of another type makes the whole column text, so one stray word
                     // keeps a numeric column as string.
@@ -262,12 +262,12 @@ namespace Spreadsheets
                         {
                             if (_Type(cell.Value.GetType()) != ColumnTypes[dc.ColumnName])
                             {
-                                bbb = true;
+                                otherType = true;
                                 break;
                             }
                         }
                     }
-                    if (bbb)
+                    if (otherType)
                     {
                         dt2.Columns.Add(dc.ColumnName, typeof(String));
                     }
